@@ -1,0 +1,206 @@
+using System;
+using System.Data;
+using System.Collections;
+using System.Collections.Specialized;
+
+using Sage.Data.CRE;
+using Sage.Data.CRE.Interfaces;
+using System.Data.SqlClient;
+using Sage.Data.CRE.GeneralLedger;
+
+
+
+namespace Sage.Data.CRE.GeneralLedger
+{
+	/// <summary>
+	/// Holds the static stored procedure wrappers for the general ledger. Each method pairs the SQL
+	/// kept in its attributes with the scan that runs it through an IDataBridge.
+	/// </summary>
+	public class StoredProcedures
+	{
+		/// <summary>
+		/// Scan on GLM_MASTER_ACCOUNT_PREFIX_A and GLM_MASTER_ACCOUNT_PREFIX_AB
+		/// </summary>
+		/// <remarks>
+		///   CREATE PROCEDURE spPrefixABFiscalEntityPeriodInfo ()
+		///  AS
+		///   SELECT  GLM_MASTER_ACCOUNT_PREFIX_A.PAPRFX AS PAPRFX, GLM_MASTER_ACCOUNT_PREFIX_A.PAFISC AS PAFISC,
+		/// 	GLM_MASTER_ACCOUNT_PREFIX_AB.PBPRFX AS PBPRFX,
+		/// 	GLM_MASTER_ACCOUNT_PREFIX_AB.PBU13PA AS PBU13PA, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL1 AS PBPCL1,
+		/// 	GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL2 AS PBPCL2, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL3 AS PBPCL3,
+		/// 	GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL4 AS PBPCL4, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL5 AS PBPCL5,
+		/// 	GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL6 AS PBPCL6, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL7 AS PBPCL7,
+		/// 	GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL8 AS PBPCL8, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL9 AS PBPCL9,
+		/// 	GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL10 AS PBPCL10, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL11 AS PBPCL11,
+		/// 	GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL12 AS PBPCL12, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL13 AS PBPCL13,
+		/// 	GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL14 AS PBPCL14, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL15 AS PBPCL15,
+		/// 	GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL16 AS PBPCL16, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL17 AS PBPCL17,
+		/// 	GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL18 AS PBPCL18, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL19 AS PBPCL19,
+		/// 	GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL20 AS PBPCL20, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL21 AS PBPCL21,
+		/// 	GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL22 AS PBPCL22, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL23 AS PBPCL23,
+		/// 	GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL24 AS PBPCL24, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL25 AS PBPCL25,
+		/// 	GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL26 AS PBPCL26
+		/// 	FROM GLM_MASTER_ACCOUNT_PREFIX_A,GLM_MASTER_ACCOUNT_PREFIX_AB
+		/// 	WHERE GLM_MASTER_ACCOUNT_PREFIX_A.PAFISC=2
+		/// 	AND GLM_MASTER_ACCOUNT_PREFIX_A.PAPRFX=GLM_MASTER_ACCOUNT_PREFIX_AB.PBALTA
+		/// </remarks>
+		[StoredProcedureOriginalQuery("CREATE PROCEDURE spPrefixABFiscalEntityPeriodInfo () AS SELECT  GLM_MASTER_ACCOUNT_PREFIX_A.PAPRFX AS PAPRFX, GLM_MASTER_ACCOUNT_PREFIX_A.PAFISC AS PAFISC, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPRFX AS PBPRFX, GLM_MASTER_ACCOUNT_PREFIX_AB.PBU13PA AS PBU13PA, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL1 AS PBPCL1, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL2 AS PBPCL2, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL3 AS PBPCL3, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL4 AS PBPCL4, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL5 AS PBPCL5, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL6 AS PBPCL6, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL7 AS PBPCL7, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL8 AS PBPCL8, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL9 AS PBPCL9, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL10 AS PBPCL10, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL11 AS PBPCL11, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL12 AS PBPCL12, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL13 AS PBPCL13, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL14 AS PBPCL14, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL15 AS PBPCL15, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL16 AS PBPCL16, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL17 AS PBPCL17, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL18 AS PBPCL18, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL19 AS PBPCL19, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL20 AS PBPCL20, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL21 AS PBPCL21, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL22 AS PBPCL22, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL23 AS PBPCL23, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL24 AS PBPCL24, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL25 AS PBPCL25, GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL26 AS PBPCL26 FROM GLM_MASTER_ACCOUNT_PREFIX_A,GLM_MASTER_ACCOUNT_PREFIX_AB WHERE GLM_MASTER_ACCOUNT_PREFIX_A.PAFISC=2 AND GLM_MASTER_ACCOUNT_PREFIX_A.PAPRFX=GLM_MASTER_ACCOUNT_PREFIX_AB.PBALTA")]
+		[StoredProcedureCall("call tspath://shared/Sage.Data.CRE.GeneralLedger.StoredProcedures.dll;Sage.Data.CRE.GeneralLedger.StoredProcedures;spPrefixABFiscalEntityPeriodInfo ")]
+		[StoredProcedureAliasInformation(new string[] {"PAPRFX", "PAFISC", "PBPRFX", "PBU13PA", "PBPCL1", "PBPCL2", "PBPCL3", "PBPCL4", "PBPCL5", "PBPCL6", "PBPCL7", "PBPCL8", "PBPCL9", "PBPCL10", "PBPCL11", "PBPCL12", "PBPCL13", "PBPCL14", "PBPCL15", "PBPCL16", "PBPCL17", "PBPCL18", "PBPCL19", "PBPCL20", "PBPCL21", "PBPCL22", "PBPCL23", "PBPCL24", "PBPCL25", "PBPCL26"},
+																		 new string[] {
+																						  "GLM_MASTER_ACCOUNT_PREFIX_A.PAPRFX",
+																						  "GLM_MASTER_ACCOUNT_PREFIX_A.PAFISC",
+																						  "GLM_MASTER_ACCOUNT_PREFIX_AB.PBPRFX",
+																						  "GLM_MASTER_ACCOUNT_PREFIX_AB.PBU13PA",
+																						  "GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL1",
+																						  "GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL2",
+																						  "GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL3",
+																						  "GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL4",
+																						  "GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL5",
+																						  "GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL6",
+																						  "GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL7",
+																						  "GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL8",
+																						  "GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL9",
+																						  "GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL10",
+																						  "GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL11",
+																						  "GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL12",
+																						  "GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL13",
+																						  "GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL14",
+																						  "GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL15",
+																						  "GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL16",
+																						  "GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL17",
+																						  "GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL18",
+																						  "GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL19",
+																						  "GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL20",
+																						  "GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL21",
+																						  "GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL22",
+																						  "GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL23",
+																						  "GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL24",
+																						  "GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL25",
+																						  "GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL26"
+																					  },
+																		 new string[] {"GLM_MASTER_ACCOUNT_PREFIX_A", "GLM_MASTER_ACCOUNT_PREFIX_AB"},
+																		 new String[] {"GLM_MASTER_ACCOUNT_PREFIX_A", "GLM_MASTER_ACCOUNT_PREFIX_AB"})]
+		[StoredProcedureTableName("GLM_MASTER_ACCOUNT_PREFIX_A")]
+		[StoredProcedureColumns("GLM_MASTER_ACCOUNT_PREFIX_A.PAPRFX","GLM_MASTER_ACCOUNT_PREFIX_A.PAFISC","GLM_MASTER_ACCOUNT_PREFIX_AB.PBPRFX","GLM_MASTER_ACCOUNT_PREFIX_AB.PBU13PA","GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL1","GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL2","GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL3","GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL4","GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL5","GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL6","GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL7","GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL8","GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL9","GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL10","GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL11","GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL12","GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL13","GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL14","GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL15","GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL16","GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL17","GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL18","GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL19","GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL20","GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL21","GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL22","GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL23","GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL24","GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL25","GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL26")]
+		public static DataSet spPrefixABFiscalEntityPeriodInfo(IDataBridge dbconnection, out int recordsaffected)
+		{
+			// The check runs before any work, so a missing bridge is reported as a
+			// StoredProcedureException rather than failing later inside the scan.
+			if (dbconnection == null)
+			{
+				throw new StoredProcedureException("Bad Connection");
+			}
+			// The result always holds at most this one table, so callers read it at index 0.
+			DataSet returnValue=new DataSet();
+
+
+			// This list mirrors the StoredProcedureColumns and alias attributes: PAPRFX, PAFISC,
+			// PBPRFX, PBU13PA and PBPCL1 to PBPCL26, 30 columns in all. A column added or removed
+			// here should be changed in those attributes and in aliasMap as well.
+			StringCollection selectColumns = new StringCollection();
+			selectColumns.Add("GLM_MASTER_ACCOUNT_PREFIX_A.PAPRFX");
+			selectColumns.Add("GLM_MASTER_ACCOUNT_PREFIX_A.PAFISC");
+			selectColumns.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPRFX");
+			selectColumns.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBU13PA");
+			selectColumns.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL1");
+			selectColumns.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL2");
+			selectColumns.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL3");
+			selectColumns.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL4");
+			selectColumns.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL5");
+			selectColumns.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL6");
+			selectColumns.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL7");
+			selectColumns.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL8");
+			selectColumns.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL9");
+			selectColumns.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL10");
+			selectColumns.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL11");
+			selectColumns.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL12");
+			selectColumns.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL13");
+			selectColumns.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL14");
+			selectColumns.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL15");
+			selectColumns.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL16");
+			selectColumns.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL17");
+			selectColumns.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL18");
+			selectColumns.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL19");
+			selectColumns.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL20");
+			selectColumns.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL21");
+			selectColumns.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL22");
+			selectColumns.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL23");
+			selectColumns.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL24");
+			selectColumns.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL25");
+			selectColumns.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL26");
+
+			// Both tables stay empty: the filter is passed as text, and no sort is asked of the
+			// scan.
+			Hashtable whereClausePairs=new Hashtable();
+			Hashtable sortClausePairs=new Hashtable();
+
+			// A Hashtable keeps no order, so the order of these entries does not matter, but each
+			// key must be unique because Hashtable.Add throws on a duplicate key. Each alias is
+			// the bare column name, so the result columns carry no table prefix. For example,
+			// GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL1 becomes PBPCL1, which matches the aliases in the
+			// attributes above.
+			Hashtable aliasMap = new Hashtable();
+			aliasMap.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPRFX", "PBPRFX");
+			aliasMap.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL16", "PBPCL16");
+			aliasMap.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL17", "PBPCL17");
+			aliasMap.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL14", "PBPCL14");
+			aliasMap.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL15", "PBPCL15");
+			aliasMap.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL12", "PBPCL12");
+			aliasMap.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL13", "PBPCL13");
+			aliasMap.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL10", "PBPCL10");
+			aliasMap.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL11", "PBPCL11");
+			aliasMap.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL9", "PBPCL9");
+			aliasMap.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL18", "PBPCL18");
+			aliasMap.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL19", "PBPCL19");
+			aliasMap.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL7", "PBPCL7");
+			aliasMap.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL6", "PBPCL6");
+			aliasMap.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL5", "PBPCL5");
+			aliasMap.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL4", "PBPCL4");
+			aliasMap.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL3", "PBPCL3");
+			aliasMap.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL2", "PBPCL2");
+			aliasMap.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL1", "PBPCL1");
+			aliasMap.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL25", "PBPCL25");
+			aliasMap.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL24", "PBPCL24");
+			aliasMap.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL20", "PBPCL20");
+			aliasMap.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL26", "PBPCL26");
+			aliasMap.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL21", "PBPCL21");
+			aliasMap.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL8", "PBPCL8");
+			aliasMap.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL23", "PBPCL23");
+			aliasMap.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBU13PA", "PBU13PA");
+			aliasMap.Add("GLM_MASTER_ACCOUNT_PREFIX_AB.PBPCL22", "PBPCL22");
+			aliasMap.Add("GLM_MASTER_ACCOUNT_PREFIX_A.PAPRFX", "PAPRFX");
+			aliasMap.Add("GLM_MASTER_ACCOUNT_PREFIX_A.PAFISC", "PAFISC");
+
+			// An out parameter must be assigned before the method returns. Setting it here means
+			// the caller sees zero unless a table comes back.
+			recordsaffected = 0;
+
+			DataTable dataReturned=null;
+			// The join and the filter live in this literal rather than in whereClausePairs, so the
+			// fiscal code 2 is fixed here and no caller value reaches the SQL. Each prefix row
+			// with PAFISC = 2 is paired with every period row whose PBALTA equals its PAPRFX.
+			// LockNone reads without taking locks, and the table list must name both tables
+			// because the condition refers to both.
+			dataReturned = dbconnection.ExecuteScan("GLM_MASTER_ACCOUNT_PREFIX_A,GLM_MASTER_ACCOUNT_PREFIX_AB"," GLM_MASTER_ACCOUNT_PREFIX_A.PAFISC = 2   AND   GLM_MASTER_ACCOUNT_PREFIX_A.PAPRFX = GLM_MASTER_ACCOUNT_PREFIX_AB.PBALTA ", whereClausePairs, sortClausePairs, selectColumns, aliasMap, LockAction.LockNone, "");
+			returnValue.Tables.Add(dataReturned);
+
+			if (dataReturned != null)
+			{
+				// An empty sort string leaves the default view in the order the scan returned the
+				// rows.
+				returnValue.Tables[0].DefaultView.Sort = ""; 
+				// The count is the number of joined rows, not the number of prefixes. For example,
+				// two prefix rows with fiscal code 2, one matching three period rows and one
+				// matching one period row, give 3 + 1 = 4. A prefix with no matching period row is
+				// left out entirely.
+				recordsaffected = returnValue.Tables[0].Rows.Count;	
+
+			}
+
+
+
+			return returnValue;
+		}
+	}
+}
