@@ -1,8 +1,6 @@
 using System;
 using System.Data;
 using Sage.AOF;
-using Sage.AOF.Remoting;
-using Sage.AOF.Actions;
 using Sage.Business.CRE.GeneralLedger.Entities;
 using Sage.CRE.GeneralLedger.Public;
 using Sage.Data.AOF;

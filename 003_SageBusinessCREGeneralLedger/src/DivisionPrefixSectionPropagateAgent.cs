@@ -1,8 +1,6 @@
 using System;
 using System.Data;
 using Sage.AOF;
-using Sage.AOF.Remoting;
-using Sage.AOF.Actions;
 using Sage.CRE.GeneralLedger.Public;
 
 namespace Sage.Business.CRE.GeneralLedger

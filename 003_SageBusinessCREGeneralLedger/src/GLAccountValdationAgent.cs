@@ -2,7 +2,6 @@ using System.Data;
 using System.ComponentModel;
 using Sage.AOF;
 using Sage.Business.AOF;
-using Sage.AOF.Remoting;
 using Sage.Data.AOF;
 using Sage.Messaging;
 using Sage.Business.CRE.GeneralLedger.Entities;

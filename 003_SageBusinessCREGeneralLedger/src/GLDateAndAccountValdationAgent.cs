@@ -6,7 +6,6 @@ using Sage.AOF;
 using Sage.Business.AOF;
 using Sage.Business.CRE.GeneralLedger.GeneralLedgerServices;
 using Sage.Business.CRE.GeneralLedger.CommonServices;
-using Sage.Business.CRE.SetupCentral.GeneralLedgerSetupServices;
 
 using Sage.Business.CRE.Entities.GeneralLedger;
 

@@ -2,8 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Data;
 using Sage.AOF;
-using Sage.AOF.Remoting;
-using Sage.AOF.Actions;
 using Sage.CRE.GeneralLedger.Public;
 
 namespace Sage.Business.CRE.GeneralLedger

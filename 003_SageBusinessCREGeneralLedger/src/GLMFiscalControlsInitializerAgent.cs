@@ -1,7 +1,5 @@
 using System.Data;
 using Sage.AOF;
-using Sage.AOF.Remoting;
-using Sage.AOF.Actions;
 using Sage.CRE.GeneralLedger.Public;
 
 namespace Sage.Business.CRE.GeneralLedger

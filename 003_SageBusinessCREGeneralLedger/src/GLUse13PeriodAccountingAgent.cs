@@ -24,11 +24,15 @@ namespace Sage.Business.CRE.GeneralLedger
 				b13PA = (Convert.ToInt32(this.workingSet.GetValue("Control_U13PA")) > 0);
 			}
 
-			// Check the valid values for the prefix AB
+			// Check the valid values for the prefix A
 			if ( !b13PA && this.workingSet.Contains("PrefixA_U13PA") )
 			{
-				// The guard checks PrefixA_U13PA but reads PrefixAB_U13PA. Convert.ToInt32 of a
-				// missing (null) value gives 0, and a non-numeric value throws.
+				b13PA = ( Convert.ToInt32(this.workingSet.GetValue("PrefixA_U13PA")) > 0 );
+			}
+
+			// Check the valid values for the prefix AB
+			if ( !b13PA && this.workingSet.Contains("PrefixAB_U13PA") )
+			{
 				b13PA = ( Convert.ToInt32(this.workingSet.GetValue("PrefixAB_U13PA")) > 0 );
 			}
 
