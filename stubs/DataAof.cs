@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using Microsoft.Data.Sqlite;
 using Sage.AOF;
 
 namespace Sage.Data.AOF
@@ -35,46 +36,203 @@ namespace Sage.Data.AOF
 		public string CommandGroup { get; set; }
 		public string Command { get; set; }
 
-		protected override void OnActivate()
+		protected DataCommand GetCommand() { return DataCommand.Get(CommandGroup, Command); }
+
+		/// <summary>A table of the working set: in the named data set, else by its own name.</summary>
+		internal static DataTable FindTable(WorkingSet ws, string dataSetName, string tableName)
 		{
-			throw new NotSupportedException("The command " + CommandGroup + ":" + Command + " cannot run yet.");
+			if (!string.IsNullOrEmpty(dataSetName) && ws.Contains(dataSetName) && ((DataSet)ws.GetValue(dataSetName)).Tables.Contains(tableName))
+			{
+				return ((DataSet)ws.GetValue(dataSetName)).Tables[tableName];
+			}
+			return (DataTable)ws.GetValue(tableName);
 		}
 	}
 
+	/// <summary>Reads the command's rows into a table of the working set or of a data set in it.</summary>
 	public class GetDataAgent : CommandAgent
 	{
 		public string ParentDataSetName { get; set; }
 		public string ResultingTableName { get; set; }
+
+		protected override void OnActivate()
+		{
+			DataTable table = GetCommand().Query(workingSet, ResultingTableName);
+			if (string.IsNullOrEmpty(ParentDataSetName))
+			{
+				workingSet.SetValue(ResultingTableName, table);
+				return;
+			}
+			if (!workingSet.Contains(ParentDataSetName))
+			{
+				workingSet.SetValue(ParentDataSetName, new DataSet(ParentDataSetName));
+			}
+			DataSet data = (DataSet)workingSet.GetValue(ParentDataSetName);
+			if (data.Tables.Contains(ResultingTableName))
+			{
+				data.Tables.Remove(ResultingTableName);
+			}
+			data.Tables.Add(table);
+		}
 	}
 
+	/// <summary>Puts the first value of the command's first row in the working set.</summary>
 	public class GetScalarDataAgent : CommandAgent
 	{
 		public string ResultingObjectName { get; set; }
+
+		protected override void OnActivate()
+		{
+			DataTable table = GetCommand().Query(workingSet, ResultingObjectName);
+			workingSet.SetValue(ResultingObjectName, table.Rows.Count > 0 ? table.Rows[0][0] : null);
+		}
 	}
 
-	public class ExecuteNonQueryCommandAgent : CommandAgent { }
+	public class ExecuteNonQueryCommandAgent : CommandAgent
+	{
+		protected override void OnActivate()
+		{
+			DataCommand command = GetCommand();
+			using (SqliteConnection connection = command.Open(true))
+			{
+				DataCommand.Execute(connection, command.Sql, workingSet);
+			}
+		}
+	}
 
+	/// <summary>Writes the added, changed and deleted rows back by the command's table and key.</summary>
 	public class UpdateFromDataTableAgent : CommandAgent
 	{
 		public string DataSetName { get; set; }
 		public string DataTableName { get; set; }
+
+		protected override void OnActivate()
+		{
+			DataCommand command = GetCommand();
+			DataTable table = FindTable(workingSet, DataSetName, DataTableName);
+			List<string> columns = new List<string>();
+			foreach (DataColumn column in DataCommand.Metadata(command.Group, command.Table).Columns)
+			{
+				if (table.Columns.Contains(column.ColumnName)) columns.Add(column.ColumnName);
+			}
+			List<string> key = new List<string>();
+			foreach (string name in command.Key) key.Add(name + " = @k_" + name);
+			List<string> sets = columns.ConvertAll(c => c + " = @" + c);
+			using (SqliteConnection connection = command.Open(true))
+			using (SqliteTransaction transaction = connection.BeginTransaction())
+			{
+				foreach (DataRow row in table.Rows)
+				{
+					string sql;
+					if (row.RowState == DataRowState.Added) sql = "INSERT INTO " + command.Table + " (" + string.Join(", ", columns) + ") VALUES (" + string.Join(", ", columns.ConvertAll(c => "@" + c)) + ")";
+					else if (row.RowState == DataRowState.Modified) sql = "UPDATE " + command.Table + " SET " + string.Join(", ", sets) + " WHERE " + string.Join(" AND ", key);
+					else if (row.RowState == DataRowState.Deleted) sql = "DELETE FROM " + command.Table + " WHERE " + string.Join(" AND ", key);
+					else continue;
+					WorkingSet values = new WorkingSet();
+					DataRowVersion version = row.RowState == DataRowState.Deleted ? DataRowVersion.Original : DataRowVersion.Current;
+					foreach (string column in columns) values.SetValue("@" + column, Value(row[column, version]));
+					if (row.RowState != DataRowState.Added)
+					{
+						foreach (string name in command.Key) values.SetValue("@k_" + name, Value(row[name, DataRowVersion.Original]));
+					}
+					SqliteCommand statement = DataCommand.Prepare(connection, sql, values);
+					statement.Transaction = transaction;
+					statement.ExecuteNonQuery();
+				}
+				transaction.Commit();
+			}
+			table.AcceptChanges();
+		}
+
+		private static object Value(object value) { return value == DBNull.Value ? null : value; }
 	}
 
+	/// <summary>
+	/// Refuses to save a changed or deleted row that someone else changed in the data folder's file
+	/// since it was read. With no file there is nothing to compare.
+	/// </summary>
 	public class MetaDataTableValidatorAgent : Agent
 	{
 		public string DataSetName { get; set; }
 		public string DataTableName { get; set; }
 		public string SourceTableName { get; set; }
 
+		protected const string Group = "CRE_GL_DbCommands";
+
 		protected override void OnActivate()
 		{
-			throw new NotSupportedException("The GL metadata of " + SourceTableName + " is not read yet.");
+			DataCommand schema = DataCommand.Get(Group, "CreateGLM");
+			if (schema.FilePath == null)
+			{
+				return;
+			}
+			DataTable table = CommandAgent.FindTable(workingSet, DataSetName, DataTableName);
+			DataTable metadata = DataCommand.Metadata(Group, SourceTableName);
+			using (SqliteConnection connection = schema.Open(false))
+			{
+				foreach (DataRow row in table.Rows)
+				{
+					if (row.RowState != DataRowState.Modified && row.RowState != DataRowState.Deleted) continue;
+					WorkingSet keys = new WorkingSet();
+					List<string> where = new List<string>();
+					foreach (DataColumn key in metadata.PrimaryKey)
+					{
+						where.Add(key.ColumnName + " = @" + key.ColumnName);
+						keys.SetValue("@" + key.ColumnName, DataCommand.ToDb(row[key.ColumnName, DataRowVersion.Original]) as object);
+					}
+					DataTable stored = DataCommand.Read(DataCommand.Prepare(connection, "SELECT * FROM " + SourceTableName + " WHERE " + string.Join(" AND ", where), keys), SourceTableName);
+					foreach (DataColumn column in stored.Columns)
+					{
+						if (!table.Columns.Contains(column.ColumnName)) continue;
+						if (stored.Rows.Count == 0 || !Equals(stored.Rows[0][column], Convert(row[column.ColumnName, DataRowVersion.Original], column.DataType)))
+						{
+							throw new RowColumnException(row, column.ColumnName, "The record was changed by someone else since it was read.", DataRowAction.Change);
+						}
+					}
+				}
+			}
+		}
+
+		private static object Convert(object value, Type type)
+		{
+			return value == DBNull.Value ? value : System.Convert.ChangeType(value, type);
 		}
 	}
 
+	/// <summary>
+	/// Gives the table the source table's columns and lengths, and refuses a row whose key or
+	/// additional required fields are left empty.
+	/// </summary>
 	public class MetaDataTableEventValidatorAgent : MetaDataTableValidatorAgent
 	{
 		public List<string> AdditionalRequiredFields { get; } = new List<string>();
+
+		protected override void OnActivate()
+		{
+			DataTable table = CommandAgent.FindTable(workingSet, DataSetName, DataTableName);
+			DataTable metadata = DataCommand.Metadata(Group, SourceTableName);
+			foreach (DataColumn column in metadata.Columns)
+			{
+				if (!table.Columns.Contains(column.ColumnName))
+				{
+					table.Columns.Add(column.ColumnName, column.DataType);
+				}
+				table.Columns[column.ColumnName].MaxLength = column.MaxLength;
+			}
+			List<string> required = new List<string>(AdditionalRequiredFields);
+			foreach (DataColumn key in metadata.PrimaryKey) required.Add(key.ColumnName);
+			table.RowChanging += (sender, e) =>
+			{
+				if (e.Action != DataRowAction.Add && e.Action != DataRowAction.Change) return;
+				foreach (string name in required)
+				{
+					if (e.Row[name] == DBNull.Value || e.Row[name].ToString().Length == 0)
+					{
+						throw new RowColumnException(e.Row, name, name + " may not be left empty.", e.Action);
+					}
+				}
+			};
+		}
 	}
 
 	/// <summary>Builds a table of the given columns holding one initial row.</summary>

@@ -1,0 +1,105 @@
+using System;
+using System.Data;
+using System.IO;
+using Microsoft.Data.Sqlite;
+using Sage.AOF;
+using Sage.Data.AOF;
+using Sage.CRE.GeneralLedger.Public;
+using Xunit;
+
+namespace GL.Tests
+{
+	[Collection("data folder")]
+	public class GlmDataTests
+	{
+		private readonly string _folder = SampleFolder.Create();
+
+		private static TaskSession Run(string command, TaskSession session = null)
+		{
+			session = session ?? new TaskSession();
+			ServiceRegistry.Run("GL_Entity_Commands", command, session);
+			return session;
+		}
+
+		private DataTable Glm(string sql)
+		{
+			using (SqliteConnection connection = new SqliteConnection("Data Source=" + Path.Combine(_folder, "master.GLM")))
+			{
+				connection.Open();
+				SqliteCommand command = connection.CreateCommand();
+				command.CommandText = sql;
+				DataTable table = new DataTable();
+				using (SqliteDataReader reader = command.ExecuteReader())
+				{
+					table.Load(reader);
+				}
+				return table;
+			}
+		}
+
+		private static DataTable Table(TaskSession session, string name) { return ((DataSet)session.GetValue("GLData")).Tables[name]; }
+
+		[Fact]
+		public void CreateGLMWritesTheHeaderRecordsFromTheAccountSections()
+		{
+			SampleFolder.Sql(_folder, "INSERT INTO FieldCodeSections VALUES (9, 3, 4, '-')");
+			TaskSession session = Run("CreateGLM");
+			Assert.True(File.Exists(Path.Combine(_folder, "master.GLM")));
+			Assert.Equal((short)1, Table(Run("GetFiscalControls"), GLServiceConstants.FiscalControlsTableName).Rows[0]["PERCODE"]);
+			DataRow format = Table(session, GLServiceConstants.AccountFormatTableName).Rows[0];
+			Assert.Equal(new object[] { true, (short)2, (short)6, (short)11, (short)4 }, new[] { format["CREATED"], format["ALEN"], format["BLEN"], format["CLEN"], format["BSLEN"] });
+			Assert.Equal(3, Run("GetPrefixSectionCount").GetValue("PrefixSectionCount"));
+		}
+
+		[Fact]
+		public void ASavedChangeIsReadBackAndAStaleOneIsRefused()
+		{
+			Run("CreateGLM");
+			TaskSession session = Run("GetJournals");
+			Table(session, GLServiceConstants.JournalsTableName).Rows.Add("GJ", "General");
+			Run("UpdateJournals", session);
+			TaskSession stale = Run("GetJournals");
+			Assert.Equal("General", Table(stale, GLServiceConstants.JournalsTableName).Rows[0]["JDESC"]);
+
+			Table(session, GLServiceConstants.JournalsTableName).Rows[0]["JDESC"] = "Mine";
+			Run("UpdateJournals", session);
+			Table(stale, GLServiceConstants.JournalsTableName).Rows[0]["JDESC"] = "Theirs";
+			Assert.Throws<RowColumnException>(() => Run("UpdateJournals", stale));
+			Assert.Equal("Mine", Table(Run("GetJournals"), GLServiceConstants.JournalsTableName).Rows[0]["JDESC"]);
+		}
+
+		[Fact]
+		public void AnEmptyKeyIsRefusedOnEntry()
+		{
+			DataTable journals = Table(Run("GetJournals"), GLServiceConstants.JournalsTableName);
+			Assert.Throws<RowColumnException>(() => journals.Rows.Add("", "No id"));
+		}
+
+		[Fact]
+		public void CloseAllPriorPeriodsClosesPrefixABEntitiesThroughTheStoredProcedure()
+		{
+			Run("CloseAllPriorPeriods");
+			Assert.False(File.Exists(Path.Combine(_folder, "master.GLM")));
+			Run("CreateGLM");
+			Glm("INSERT INTO GLM_MASTER_ACCOUNT_PREFIX_A (PAPRFX, PAFISC, PAU13PA) VALUES ('10', 2, 0), ('20', 1, 1);"
+				+ "INSERT INTO GLM_MASTER_ACCOUNT_PREFIX_AB (PBPRFX, PBALTA, PBU13PA) VALUES ('10-001', '10', 1), ('10-002', '10', 0), ('20-001', '20', 1)");
+			Run("CloseAllPriorPeriods");
+			DataRowCollection rows = Glm("SELECT PBPCL1, PBPCL2, PBPCL12, PBPCL13, PBPCL25, PBPCL26 FROM GLM_MASTER_ACCOUNT_PREFIX_AB ORDER BY PBPRFX").Rows;
+			Assert.Equal(new object[] { DBNull.Value, 1L, 1L, 1L, 1L, 1L }, rows[0].ItemArray);
+			Assert.Equal(new object[] { DBNull.Value, 1L, 1L, DBNull.Value, 1L, DBNull.Value }, rows[1].ItemArray);
+			Assert.Equal(DBNull.Value, rows[2]["PBPCL2"]);
+			Assert.Equal(1L, Glm("SELECT PAPCL13 FROM GLM_MASTER_ACCOUNT_PREFIX_A WHERE PAPRFX = '20'").Rows[0][0]);
+		}
+
+		[Fact]
+		public void ThirteenPeriodUsageIsReadFromTheGLM()
+		{
+			Run("CreateGLM");
+			Assert.Equal(0, Run("GLUses13PeriodAccounting_Summarized").GetValue("GL13PeriodAccountingUsage"));
+			Glm("INSERT INTO GLM_MASTER_ACCOUNT_PREFIX_AB (PBPRFX, PBU13PA) VALUES ('10-001', 1)");
+			Assert.Equal(1, Run("GLUses13PeriodAccounting_Summarized").GetValue("GL13PeriodAccountingUsage"));
+			DataTable periods = (DataTable)Run("GetAccountingPeriods").GetValue(GLServiceConstants.AccountingPeriodTableName);
+			Assert.True(periods.Columns[GLServiceConstants.EntryMonth].ReadOnly);
+		}
+	}
+}
