@@ -101,5 +101,26 @@ namespace GL.Tests
 			DataTable periods = (DataTable)Run("GetAccountingPeriods").GetValue(GLServiceConstants.AccountingPeriodTableName);
 			Assert.True(periods.Columns[GLServiceConstants.EntryMonth].ReadOnly);
 		}
+
+		[Fact]
+		public void ListsCountsAndIntercompanyUpdatesComeFromTheGLMRows()
+		{
+			Run("CreateGLM");
+			Glm("INSERT INTO GLM_MASTER_ACCOUNT_PREFIX_A (PAPRFX, PADESC, PAIC) VALUES ('10', 'Main', 1), ('20', 'Other', 0);"
+				+ "INSERT INTO GLM_MASTER_ACCOUNT_PREFIX_AB (PBPRFX, PBIC) VALUES ('10-001', 0);"
+				+ "INSERT INTO GLM_MASTER_BASE_ACCOUNT (BSBASE, BSTITLE) VALUES ('1000', 'Cash');"
+				+ "INSERT INTO GLM_MASTER_ACCOUNT (AACCT, ATITLE) VALUES ('10-001-1000', 'Cash')");
+			Assert.Equal(2, ((DataTable)Run("GetPrefixA").GetValue(GLServiceConstants.PrefixTableName)).Rows.Count);
+			Assert.Equal("10-001-1000", ((DataTable)Run("GetAccounts").GetValue(GLServiceConstants.AccountsTableName)).Rows[0]["AACCT"]);
+			Assert.Equal(2, Run("GetPrefixACount").GetValue("PrefixACount"));
+			Assert.Equal(1, Run("GetBaseAccountsCount").GetValue("BaseAccountsCount"));
+			TaskSession session = new TaskSession();
+			session.SetValue("@divisionId", "10-001");
+			Assert.Equal(1, Run("GLDivisionsCountForDivisionId", session).GetValue("DivisionsCount"));
+			Assert.Equal(1, Run("GLPrefixAIntercompanyConflictCount").GetValue("GLIntercompanyConflictCount"));
+			session.SetValue("@intercompany", true);
+			Run("GLPrefixBIntercompanyUpdate", session);
+			Assert.Equal(1, Run("GLPrefixBIntercompanyConflictCount").GetValue("GLIntercompanyConflictCount"));
+		}
 	}
 }
