@@ -113,7 +113,7 @@ namespace Sage.Data.AOF
 			List<string> columns = new List<string>();
 			foreach (DataColumn column in DataCommand.Metadata(command.Group, command.Table).Columns)
 			{
-				if (table.Columns.Contains(column.ColumnName)) columns.Add(column.ColumnName);
+				if (table.Columns.Contains(column.ColumnName) && !table.Columns[column.ColumnName].ExtendedProperties.ContainsKey("NotRead")) columns.Add(column.ColumnName);
 			}
 			List<string> key = new List<string>();
 			foreach (string name in command.Key) key.Add(name + " = @k_" + name);
@@ -121,7 +121,13 @@ namespace Sage.Data.AOF
 			using (SqliteConnection connection = command.Open(true))
 			using (SqliteTransaction transaction = connection.BeginTransaction())
 			{
-				foreach (DataRow row in table.Rows)
+				List<DataRow> rows = new List<DataRow>();
+				foreach (DataRow row in table.Rows) rows.Add(row);
+				foreach (object property in table.ExtendedProperties.Values)
+				{
+					if (property is Sage.Business.Shared.RowManagementAgent) rows.AddRange(((Sage.Business.Shared.RowManagementAgent)property).TakeDeletedRows());
+				}
+				foreach (DataRow row in rows)
 				{
 					string sql;
 					if (row.RowState == DataRowState.Added) sql = "INSERT INTO " + command.Table + " (" + string.Join(", ", columns) + ") VALUES (" + string.Join(", ", columns.ConvertAll(c => "@" + c)) + ")";
@@ -157,17 +163,15 @@ namespace Sage.Data.AOF
 		public string DataTableName { get; set; }
 		public string SourceTableName { get; set; }
 
-		protected const string Group = "CRE_GL_DbCommands";
-
 		protected override void OnActivate()
 		{
-			DataCommand schema = DataCommand.Get(Group, "CreateGLM");
+			DataTable metadata = DataCommand.Metadata(SourceTableName);
+			DataCommand schema = DataCommand.Get(metadata.ExtendedProperties["Group"].ToString(), metadata.ExtendedProperties["Schema"].ToString());
 			if (schema.FilePath == null)
 			{
 				return;
 			}
 			DataTable table = CommandAgent.FindTable(workingSet, DataSetName, DataTableName);
-			DataTable metadata = DataCommand.Metadata(Group, SourceTableName);
 			using (SqliteConnection connection = schema.Open(false))
 			{
 				foreach (DataRow row in table.Rows)
@@ -183,7 +187,7 @@ namespace Sage.Data.AOF
 					DataTable stored = DataCommand.Read(DataCommand.Prepare(connection, "SELECT * FROM " + SourceTableName + " WHERE " + string.Join(" AND ", where), keys), SourceTableName);
 					foreach (DataColumn column in stored.Columns)
 					{
-						if (!table.Columns.Contains(column.ColumnName)) continue;
+						if (!table.Columns.Contains(column.ColumnName) || table.Columns[column.ColumnName].ExtendedProperties.ContainsKey("NotRead")) continue;
 						if (stored.Rows.Count == 0 || !Equals(stored.Rows[0][column], Convert(row[column.ColumnName, DataRowVersion.Original], column.DataType)))
 						{
 							throw new RowColumnException(row, column.ColumnName, "The record was changed by someone else since it was read.", DataRowAction.Change);
@@ -210,14 +214,15 @@ namespace Sage.Data.AOF
 		protected override void OnActivate()
 		{
 			DataTable table = CommandAgent.FindTable(workingSet, DataSetName, DataTableName);
-			DataTable metadata = DataCommand.Metadata(Group, SourceTableName);
+			DataTable metadata = DataCommand.Metadata(SourceTableName);
 			foreach (DataColumn column in metadata.Columns)
 			{
 				if (!table.Columns.Contains(column.ColumnName))
 				{
-					table.Columns.Add(column.ColumnName, column.DataType);
+					table.Columns.Add(column.ColumnName, column.DataType).ExtendedProperties["NotRead"] = true;
 				}
 				table.Columns[column.ColumnName].MaxLength = column.MaxLength;
+				if (column.DefaultValue != DBNull.Value) table.Columns[column.ColumnName].DefaultValue = column.DefaultValue;
 			}
 			List<string> required = new List<string>(AdditionalRequiredFields);
 			foreach (DataColumn key in metadata.PrimaryKey) required.Add(key.ColumnName);

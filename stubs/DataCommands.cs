@@ -175,7 +175,21 @@ namespace Sage.Data.AOF
 			}
 		}
 
-		/// <summary>An empty table of a group table's columns.</summary>
+		/// <summary>An empty table of the columns, keys and defaults of a table of a group's schema.</summary>
+		public static DataTable Metadata(string table)
+		{
+			Get("", "");
+			foreach (XmlElement group in _groups.Values)
+			{
+				string schema = group.GetAttribute("Schema");
+				if (schema.Length > 0 && Regex.IsMatch(Get(group.GetAttribute("Name"), schema).Sql, @"CREATE TABLE " + table + @"\b"))
+				{
+					return Metadata(group.GetAttribute("Name"), table);
+				}
+			}
+			throw new ArgumentException("No schema holds the table " + table + ".");
+		}
+
 		public static DataTable Metadata(string group, string table)
 		{
 			Get(group, "");
@@ -188,9 +202,13 @@ namespace Sage.Data.AOF
 				List<DataColumn> key = new List<DataColumn>();
 				foreach (DataRow info in Read(Prepare(connection, "PRAGMA table_info(" + table + ")", null), "info").Rows)
 				{
-					if (Convert.ToInt32(info["pk"]) > 0) key.Add(result.Columns[(string)info["name"]]);
+					DataColumn column = result.Columns[(string)info["name"]];
+					if (Convert.ToInt32(info["pk"]) > 0) key.Add(column);
+					if (info["dflt_value"] != DBNull.Value) column.DefaultValue = Convert.ChangeType(info["dflt_value"], column.DataType);
 				}
 				result.PrimaryKey = key.ToArray();
+				result.ExtendedProperties["Group"] = group;
+				result.ExtendedProperties["Schema"] = schema.Name;
 				return result;
 			}
 		}

@@ -134,10 +134,8 @@ namespace Sage.Business.CRE.GeneralLedger
 				// When the checkbox changes, we have to update the "real" value
 				if ( e.Column.ColumnName == GLServiceConstants.IntercompanyUsage )
 				{
-					// The proposed value is compared with the string "True", so only a value whose
-					// Equals matches that string counts as checked. Anything else sets
-					// NotIntercompany.
-					e.Row["BSICSTS"] = (e.ProposedValue.Equals("True"))
+					// A checked box arrives as true; anything else sets NotIntercompany.
+					e.Row["BSICSTS"] = (true.Equals(e.ProposedValue))
 						? GLServiceConstants.BaseAccountIntercompanyType_Both
 						: GLServiceConstants.BaseAccountIntercompanyType_NotIntercompany;
 				}
