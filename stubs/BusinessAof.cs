@@ -3,8 +3,11 @@
 using System;
 using System.Collections;
 using System.Data;
+using System.IO;
+using System.Xml;
 using System.Reflection;
 using Sage.AOF;
+using Sage.Data.AOF;
 using Sage.Data.CRE;
 
 namespace Sage.Business.AOF
@@ -28,9 +31,70 @@ namespace Sage.Business.AOF
 
 	public static class EntityServiceFactory
 	{
-		public static IEntityService Create(ICRESession session)
+		public static IEntityService Create(ICRESession session) { return new DefinedEntityService(); }
+	}
+
+	/// <summary>Reads entities through the definitions (*.entities.xml) beside the assemblies.</summary>
+	internal class DefinedEntityService : IEntityService
+	{
+		private static XmlDocument _definitions;
+
+		private static XmlElement Entity(string entityName)
 		{
-			throw new NotSupportedException("Entity definitions are not read yet.");
+			if (_definitions == null)
+			{
+				XmlDocument definitions = new XmlDocument();
+				definitions.AppendChild(definitions.CreateElement("Entities"));
+				string folder = Path.GetDirectoryName(new Uri(typeof(DefinedEntityService).Assembly.CodeBase).LocalPath);
+				foreach (string file in Directory.GetFiles(folder, "*.entities.xml"))
+				{
+					XmlDocument doc = new XmlDocument();
+					doc.Load(file);
+					foreach (XmlNode entity in doc.DocumentElement.SelectNodes("Entity"))
+					{
+						definitions.DocumentElement.AppendChild(definitions.ImportNode(entity, true));
+					}
+				}
+				_definitions = definitions;
+			}
+			XmlElement found = (XmlElement)_definitions.SelectSingleNode("//Entity[@Name='" + entityName + "']");
+			if (found == null)
+			{
+				throw new ArgumentException("No entity is defined as " + entityName + ".");
+			}
+			return found;
+		}
+
+		public DataSet GetEntity(string entityName, string operationSet) { return GetEntity(entityName, operationSet, new Hashtable()); }
+
+		public DataSet GetEntity(string entityName, string operationSet, Hashtable parameters)
+		{
+			XmlElement entity = Entity(entityName);
+			if (entity.HasAttribute("Builder"))
+			{
+				IEntityBuilder builder = (IEntityBuilder)Activator.CreateInstance(Type.GetType(entity.GetAttribute("Builder"), true));
+				return builder.BuildEntityData(this, entityName, operationSet, parameters, null, false, false);
+			}
+			XmlElement operation = (XmlElement)entity.SelectSingleNode("OperationSet[@Name='" + operationSet + "']");
+			if (operation == null)
+			{
+				throw new ArgumentException("The entity " + entityName + " has no operation set " + operationSet + ".");
+			}
+			string[] command = operation.GetAttribute("Command").Split(':');
+			WorkingSet inputs = new WorkingSet();
+			foreach (DictionaryEntry parameter in parameters)
+			{
+				inputs.SetValue((string)parameter.Key, parameter.Value);
+			}
+			DataSet result = new DataSet(entityName);
+			result.Tables.Add(DataCommand.Get(command[0], command[1]).Query(inputs, entityName));
+			return result;
+		}
+
+		public object GetScalarInfo(string entityName, string operationSet)
+		{
+			DataTable table = GetEntity(entityName, operationSet).Tables[0];
+			return table.Rows.Count > 0 ? table.Rows[0][0] : null;
 		}
 	}
 

@@ -240,10 +240,13 @@ namespace Sage.Business.CRE.GeneralLedger
         {
             if (!_bInitializedFilterData)
             {
+                GLAccountServices accountServices = new GLAccountServices();
+                FormattingService formattingService = new FormattingService();
                 foreach (DataRow row in UnfilteredDataTable.Rows)
                 {
                     String value = row[this.ValueMember] as string;
-                    String prefix = row[this.ValueMember] as string;
+                    // Both are compared formatted: the balance-sheet prefix comes back unformatted.
+                    String prefix = formattingService.FormatText(MetaDataTableName, ValueMember, accountServices.GetBalanceSheetPrefix(value));
                     row["BSPrefix"] = prefix;
                     row["IsBSPrefix"] = String.Compare(prefix, value, true) == 0 ? "Y" : "N";
                 }
