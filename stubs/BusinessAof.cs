@@ -45,7 +45,7 @@ namespace Sage.Business.AOF
 			{
 				XmlDocument definitions = new XmlDocument();
 				definitions.AppendChild(definitions.CreateElement("Entities"));
-				string folder = Path.GetDirectoryName(new Uri(typeof(DefinedEntityService).Assembly.CodeBase).LocalPath);
+				string folder = Sage.Configuration.Paths.AssemblyFolder;
 				foreach (string file in Directory.GetFiles(folder, "*.entities.xml"))
 				{
 					XmlDocument doc = new XmlDocument();
@@ -141,14 +141,7 @@ namespace Sage.Business.AOF
 		/// <summary>Finds the rules' table: in the named data set, else by its own name.</summary>
 		protected void SetParameters(object rules)
 		{
-			if (!string.IsNullOrEmpty(DataSetName) && workingSet.Contains(DataSetName))
-			{
-				dataTable = ((DataSet)workingSet.GetValue(DataSetName)).Tables[DataTableName];
-			}
-			if (dataTable == null)
-			{
-				dataTable = (DataTable)workingSet.GetValue(DataTableName);
-			}
+			dataTable = CommandAgent.FindTable(workingSet, DataSetName, DataTableName);
 		}
 	}
 

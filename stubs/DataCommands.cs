@@ -25,24 +25,31 @@ namespace Sage.Data.AOF
 		public string Group, Name, Sql, Table, File, Schema;
 		public string[] Key;
 
-		private static string Folder { get { return Path.GetDirectoryName(new Uri(typeof(DataCommand).Assembly.CodeBase).LocalPath); } }
+		private static string Folder { get { return Sage.Configuration.Paths.AssemblyFolder; } }
+
+		private static Dictionary<string, XmlElement> Groups
+		{
+			get
+			{
+				if (_groups == null)
+				{
+					Dictionary<string, XmlElement> groups = new Dictionary<string, XmlElement>();
+					foreach (string file in Directory.GetFiles(Folder, "*.commands.xml"))
+					{
+						XmlDocument doc = new XmlDocument();
+						doc.Load(file);
+						groups[doc.DocumentElement.GetAttribute("Name")] = doc.DocumentElement;
+					}
+					_groups = groups;
+				}
+				return _groups;
+			}
+		}
 
 		public static DataCommand Get(string group, string name)
 		{
-			if (_groups == null)
-			{
-				Dictionary<string, XmlElement> groups = new Dictionary<string, XmlElement>();
-				foreach (string file in Directory.GetFiles(Folder, "*.commands.xml"))
-				{
-					XmlDocument doc = new XmlDocument();
-					doc.Load(file);
-					groups[doc.DocumentElement.GetAttribute("Name")] = doc.DocumentElement;
-				}
-				_groups = groups;
-			}
 			XmlElement root;
-			if (name == "") return null;
-			XmlElement command = _groups.TryGetValue(group, out root) ? (XmlElement)root.SelectSingleNode("Command[@Name='" + name + "']") : null;
+			XmlElement command = Groups.TryGetValue(group, out root) ? (XmlElement)root.SelectSingleNode("Command[@Name='" + name + "']") : null;
 			if (command == null)
 			{
 				throw new InvalidOperationException("The command group " + group + " has no command " + name + ".");
@@ -178,8 +185,7 @@ namespace Sage.Data.AOF
 		/// <summary>An empty table of the columns, keys and defaults of a table of a group's schema.</summary>
 		public static DataTable Metadata(string table)
 		{
-			Get("", "");
-			foreach (XmlElement group in _groups.Values)
+			foreach (XmlElement group in Groups.Values)
 			{
 				string schema = group.GetAttribute("Schema");
 				if (schema.Length > 0 && Regex.IsMatch(Get(group.GetAttribute("Name"), schema).Sql, @"CREATE TABLE " + table + @"\b"))
@@ -192,8 +198,7 @@ namespace Sage.Data.AOF
 
 		public static DataTable Metadata(string group, string table)
 		{
-			Get(group, "");
-			DataCommand schema = Get(group, _groups[group].GetAttribute("Schema"));
+			DataCommand schema = Get(group, Groups[group].GetAttribute("Schema"));
 			using (SqliteConnection connection = new SqliteConnection("Data Source=:memory:"))
 			{
 				connection.Open();

@@ -139,10 +139,16 @@ namespace Sage.Configuration
 {
 	public static class Paths
 	{
+		/// <summary>The folder of the assemblies, where their data files lie.</summary>
+		public static string AssemblyFolder
+		{
+			get { return Path.GetDirectoryName(new Uri(typeof(Paths).Assembly.CodeBase).LocalPath); }
+		}
+
 		/// <summary>A configuration folder beside the assemblies.</summary>
 		public static string ConfigSubFolder(string name)
 		{
-			return Path.Combine(Path.GetDirectoryName(new Uri(typeof(Paths).Assembly.CodeBase).LocalPath), name);
+			return Path.Combine(AssemblyFolder, name);
 		}
 	}
 }

@@ -18,7 +18,7 @@ namespace Sage.AOF
 				if (_factories == null)
 				{
 					Dictionary<string, IAgentFactory> factories = new Dictionary<string, IAgentFactory>(StringComparer.OrdinalIgnoreCase);
-					string folder = Path.GetDirectoryName(new Uri(typeof(ServiceRegistry).Assembly.CodeBase).LocalPath);
+					string folder = Sage.Configuration.Paths.AssemblyFolder;
 					foreach (string manifest in Directory.GetFiles(folder, "*.services.xml"))
 					{
 						XmlDocument doc = new XmlDocument();
