@@ -71,16 +71,7 @@ namespace Sage.Business.Shared
 				}
 			}
 			table.AcceptChanges();
-			if (!workingSet.Contains(DataSetName))
-			{
-				workingSet.SetValue(DataSetName, new DataSet(DataSetName));
-			}
-			DataSet data = (DataSet)workingSet.GetValue(DataSetName);
-			if (data.Tables.Contains(DataTableName))
-			{
-				data.Tables.Remove(DataTableName);
-			}
-			data.Tables.Add(table);
+			CommandAgent.PutTable(workingSet, DataSetName, table);
 		}
 	}
 

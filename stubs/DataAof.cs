@@ -47,6 +47,21 @@ namespace Sage.Data.AOF
 			}
 			return (DataTable)ws.GetValue(tableName);
 		}
+
+		/// <summary>Puts the table in the named data set of the working set, in place of one of its name.</summary>
+		internal static void PutTable(WorkingSet ws, string dataSetName, DataTable table)
+		{
+			if (!ws.Contains(dataSetName))
+			{
+				ws.SetValue(dataSetName, new DataSet(dataSetName));
+			}
+			DataSet data = (DataSet)ws.GetValue(dataSetName);
+			if (data.Tables.Contains(table.TableName))
+			{
+				data.Tables.Remove(table.TableName);
+			}
+			data.Tables.Add(table);
+		}
 	}
 
 	/// <summary>Reads the command's rows into a table of the working set or of a data set in it.</summary>
@@ -63,16 +78,7 @@ namespace Sage.Data.AOF
 				workingSet.SetValue(ResultingTableName, table);
 				return;
 			}
-			if (!workingSet.Contains(ParentDataSetName))
-			{
-				workingSet.SetValue(ParentDataSetName, new DataSet(ParentDataSetName));
-			}
-			DataSet data = (DataSet)workingSet.GetValue(ParentDataSetName);
-			if (data.Tables.Contains(ResultingTableName))
-			{
-				data.Tables.Remove(ResultingTableName);
-			}
-			data.Tables.Add(table);
+			PutTable(workingSet, ParentDataSetName, table);
 		}
 	}
 

@@ -18,7 +18,7 @@ namespace GL.Tests
 		/// <summary>A GLM of two companies and their divisions, a base account and an account.</summary>
 		private void Ledger(int prefixA10Fiscal = 1, int prefixA10Level = 1)
 		{
-			ServiceRegistry.Run("GL_Entity_Commands", "CreateGLM", new TaskSession());
+			SampleFolder.Run("CreateGLM");
 			Glm("UPDATE GLM_MASTER_FISCAL_CONTROLS SET FISCLVL = 2;"
 				+ "INSERT INTO GLM_MASTER_ACCOUNT_PREFIX_A (PAPRFX, PADESC, PAFISC, PABLLVL) VALUES ('10', 'Main', " + prefixA10Fiscal + ", " + prefixA10Level + "), ('20', 'Other', 2, 2);"
 				+ "INSERT INTO GLM_MASTER_ACCOUNT_PREFIX_AB (PBPRFX, PBDESC, PBALTA, PBBLLVL) VALUES ('10-000', 'BS', '10', 1), ('10-001', 'PL', '10', 1), ('20-000', 'BS2', '20', 2), ('20-001', 'PL2', '20', 2);"
@@ -27,16 +27,7 @@ namespace GL.Tests
 				+ "INSERT INTO GLM_MASTER_ACCOUNT VALUES ('10-001-1000', 'Cash')");
 		}
 
-		private void Glm(string sql)
-		{
-			using (SqliteConnection connection = new SqliteConnection("Data Source=" + Path.Combine(_folder, "master.GLM")))
-			{
-				connection.Open();
-				SqliteCommand command = connection.CreateCommand();
-				command.CommandText = sql;
-				command.ExecuteNonQuery();
-			}
-		}
+		private void Glm(string sql) { SampleFolder.Glm(_folder, sql); }
 
 		private static ListProvider List(int section, string view = null)
 		{

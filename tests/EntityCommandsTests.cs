@@ -14,13 +14,6 @@ namespace GL.Tests
 	{
 		private readonly string _folder = SampleFolder.Create();
 
-		private static TaskSession Run(string command, TaskSession session = null)
-		{
-			session = session ?? new TaskSession();
-			ServiceRegistry.Run("GL_Entity_Commands", command, session);
-			return session;
-		}
-
 		[Fact]
 		public void GLTransactionBuilderGivesBatchTransactionAndEntryTables()
 		{
@@ -32,12 +25,12 @@ namespace GL.Tests
 		[Fact]
 		public void GetAccountingPeriodsIsReadOnlyOnlyWhenTheGLTFileExists()
 		{
-			DataTable periods = (DataTable)Run("GetAccountingPeriods").GetValue(GLServiceConstants.AccountingPeriodTableName);
+			DataTable periods = (DataTable)SampleFolder.Run("GetAccountingPeriods").GetValue(GLServiceConstants.AccountingPeriodTableName);
 			Assert.Equal(1, periods.Rows.Count);
 			Assert.False(periods.Columns[GLServiceConstants.FiscalYearEnd].ReadOnly);
 
 			File.WriteAllText(Path.Combine(_folder, "CURRENT.glt"), "");
-			periods = (DataTable)Run("GetAccountingPeriods").GetValue(GLServiceConstants.AccountingPeriodTableName);
+			periods = (DataTable)SampleFolder.Run("GetAccountingPeriods").GetValue(GLServiceConstants.AccountingPeriodTableName);
 			Assert.True(periods.Columns[GLServiceConstants.FiscalYearEnd].ReadOnly);
 			Assert.True(periods.Columns[GLServiceConstants.EntryMonth].ReadOnly);
 		}
@@ -45,22 +38,22 @@ namespace GL.Tests
 		[Fact]
 		public void UpdateAccountingPeriodsNamesTheMissingServiceOfAnInstalledModule()
 		{
-			Run("UpdateAccountingPeriods");
+			SampleFolder.Run("UpdateAccountingPeriods");
 			SampleFolder.Sql(_folder, "UPDATE Applications SET Installed = 1 WHERE Abbr = 'CM'");
-			Exception error = Assert.Throws<InvalidOperationException>(() => Run("UpdateAccountingPeriods"));
+			Exception error = Assert.Throws<InvalidOperationException>(() => SampleFolder.Run("UpdateAccountingPeriods"));
 			Assert.Contains("CM_Entity_Commands", error.Message);
 		}
 
 		[Fact]
 		public void IntercompanyAccountsStartWithOneEmptyRowAndCallActiveInterfaces()
 		{
-			DataTable accounts = (DataTable)Run("GetIntercompanyAccounts").GetValue(GLServiceConstants.IntercompanyAccountsTableName);
+			DataTable accounts = (DataTable)SampleFolder.Run("GetIntercompanyAccounts").GetValue(GLServiceConstants.IntercompanyAccountsTableName);
 			Assert.Equal("", accounts.Rows[0][GLServiceConstants.IntercompanyPayableBaseAccount]);
 			Assert.Equal("", accounts.Rows[0][GLServiceConstants.IntercompanyReceivableBaseAccount]);
 
-			Run("UpdateIntercompanyAccounts");
+			SampleFolder.Run("UpdateIntercompanyAccounts");
 			SampleFolder.Sql(_folder, "UPDATE Interfaces SET Active = 1 WHERE SourceApp = 'PR'");
-			Exception error = Assert.Throws<InvalidOperationException>(() => Run("UpdateIntercompanyAccounts"));
+			Exception error = Assert.Throws<InvalidOperationException>(() => SampleFolder.Run("UpdateIntercompanyAccounts"));
 			Assert.Contains("PR_Entity_Commands", error.Message);
 		}
 
@@ -72,21 +65,21 @@ namespace GL.Tests
 			periods.Columns.Add(GLServiceConstants.FiscalYearEnd, typeof(DateTime));
 			periods.Columns.Add(GLServiceConstants.EntryMonth, typeof(ushort));
 			session.SetValue(GLServiceConstants.AccountingPeriodTableName, periods);
-			Run("ReadOnlyAccountingPeriods", session);
+			SampleFolder.Run("ReadOnlyAccountingPeriods", session);
 			Assert.True(periods.Columns[0].ReadOnly && periods.Columns[1].ReadOnly);
 		}
 
 		[Fact]
 		public void Uses13PeriodAccountingIsZeroWithoutAGLMFile()
 		{
-			Assert.Equal(0, Run("GLUses13PeriodAccounting_Summarized").GetValue("GL13PeriodAccountingUsage"));
+			Assert.Equal(0, SampleFolder.Run("GLUses13PeriodAccounting_Summarized").GetValue("GL13PeriodAccountingUsage"));
 		}
 
 		[Fact]
 		public void AnUnknownCommandIsNamed()
 		{
 			Assert.Null(new EntityAgentFactory().GetAgent("NoSuchCommand"));
-			Assert.Contains("NoSuchCommand", Assert.Throws<InvalidOperationException>(() => Run("NoSuchCommand")).Message);
+			Assert.Contains("NoSuchCommand", Assert.Throws<InvalidOperationException>(() => SampleFolder.Run("NoSuchCommand")).Message);
 		}
 
 		[Theory]

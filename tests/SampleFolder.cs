@@ -1,6 +1,8 @@
 using System;
+using System.Data;
 using System.IO;
 using Microsoft.Data.Sqlite;
+using Sage.AOF;
 using Sage.Data.CRE;
 
 namespace GL.Tests
@@ -17,15 +19,34 @@ namespace GL.Tests
 			return folder;
 		}
 
-		public static void Sql(string folder, string sql)
+		/// <summary>Runs SQL on the folder's system data.</summary>
+		public static void Sql(string folder, string sql) { Query(Path.Combine(folder, "system.db"), sql); }
+
+		/// <summary>Runs SQL on the folder's GLM file.</summary>
+		public static DataTable Glm(string folder, string sql) { return Query(Path.Combine(folder, "master.GLM"), sql); }
+
+		private static DataTable Query(string file, string sql)
 		{
-			using (SqliteConnection connection = new SqliteConnection("Data Source=" + Path.Combine(folder, "system.db")))
+			using (SqliteConnection connection = new SqliteConnection("Data Source=" + file))
 			{
 				connection.Open();
 				SqliteCommand command = connection.CreateCommand();
 				command.CommandText = sql;
-				command.ExecuteNonQuery();
+				DataTable table = new DataTable();
+				using (SqliteDataReader reader = command.ExecuteReader())
+				{
+					table.Load(reader);
+				}
+				return table;
 			}
+		}
+
+		/// <summary>Runs a GL_Entity_Commands command on the session, a new one when none is given.</summary>
+		public static TaskSession Run(string command, TaskSession session = null)
+		{
+			session = session ?? new TaskSession();
+			ServiceRegistry.Run("GL_Entity_Commands", command, session);
+			return session;
 		}
 	}
 }

@@ -21,7 +21,7 @@ namespace GL.Tests
 			TaskSession session = new TaskSession();
 			foreach (string command in new[] { "GetGLCompanies", "GetGLDivisions", "GetGLBaseAccounts", "GetGLDefaultAccounts" })
 			{
-				ServiceRegistry.Run("GL_Entity_Commands", command, session);
+				SampleFolder.Run(command, session);
 			}
 			return session;
 		}
@@ -79,7 +79,7 @@ namespace GL.Tests
 		[Fact]
 		public void WithAGLMOnlyTheMissingRecordsAreAdded()
 		{
-			ServiceRegistry.Run("GL_Entity_Commands", "CreateGLM", new TaskSession());
+			SampleFolder.Run("CreateGLM");
 			TaskSession seed = Session();
 			DataRow company = Table(seed, "GLCompanies").NewRow();
 			company["PAPRFX"] = "10";
@@ -88,8 +88,8 @@ namespace GL.Tests
 			division["PBDESC"] = "P&L";
 			division["PBPRFX"] = "10-001";
 			Table(seed, "GLDivisions").Rows.Add(division);
-			ServiceRegistry.Run("GL_Entity_Commands", "UpdateGLCompanies", seed);
-			ServiceRegistry.Run("GL_Entity_Commands", "UpdateGLDivisions", seed);
+			SampleFolder.Run("UpdateGLCompanies", seed);
+			SampleFolder.Run("UpdateGLDivisions", seed);
 
 			TaskSession session = Session();
 			Initial().Activate(session);

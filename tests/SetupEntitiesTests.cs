@@ -12,16 +12,9 @@ namespace GL.Tests
 	{
 		private readonly string _folder = SampleFolder.Create();
 
-		private static TaskSession Run(string command, TaskSession session = null)
-		{
-			session = session ?? new TaskSession();
-			ServiceRegistry.Run("GL_Entity_Commands", command, session);
-			return session;
-		}
-
 		private static DataTable Get(string command, string table, out TaskSession session)
 		{
-			session = Run(command);
+			session = SampleFolder.Run(command);
 			return ((DataSet)session.GetValue("GLData")).Tables[table];
 		}
 
@@ -34,25 +27,25 @@ namespace GL.Tests
 		[InlineData("GLBaseAccounts", "BSBASE", "1000", "BSTITLE", true)]
 		public void AnAddedChangedOrDeletedRowIsReadBackFromTheSameStore(string entity, string key, string id, string description, bool glm)
 		{
-			if (glm) Run("CreateGLM");
+			if (glm) SampleFolder.Run("CreateGLM");
 			TaskSession session;
 			DataTable table = Get("Get" + entity, entity, out session);
 			DataRow row = table.NewRow();
 			row[key] = id;
 			row[description] = "First";
 			table.Rows.Add(row);
-			Run("Update" + entity, session);
+			SampleFolder.Run("Update" + entity, session);
 
 			table = Get("Get" + entity, entity, out session);
 			Assert.Equal("First", table.Rows[0][description]);
 			table.Rows[0][description] = "Second";
-			Run("Update" + entity, session);
+			SampleFolder.Run("Update" + entity, session);
 
 			table = Get("Get" + entity, entity, out session);
 			Assert.Equal("Second", table.Rows[0][description]);
 			table.Rows[0].Delete();
 			Assert.Equal(0, table.Rows.Count);
-			Run("Update" + entity, session);
+			SampleFolder.Run("Update" + entity, session);
 			Assert.Equal(0, Get("Get" + entity, entity, out session).Rows.Count);
 			Assert.Equal(glm, System.IO.File.Exists(System.IO.Path.Combine(_folder, "master.GLM")));
 		}
@@ -64,16 +57,16 @@ namespace GL.Tests
 			DataTable defaults = Get("GetGLDefaultAccounts", "GLDefaultAccounts", out session);
 			defaults.Rows.Add(defaults.NewRow());
 			defaults.Rows[0]["REACCT"] = "10-001-3000";
-			Run("UpdateDefaultAccounts", session);
+			SampleFolder.Run("UpdateDefaultAccounts", session);
 			Assert.Equal("10-001-3000", Get("GetGLDefaultAccounts", "GLDefaultAccounts", out session).Rows[0]["REACCT"]);
 
-			Run("CreateGLM");
+			SampleFolder.Run("CreateGLM");
 			defaults = Get("GetGLDefaultAccounts", "GLDefaultAccounts", out session);
 			Assert.Equal(DBNull.Value, defaults.Rows[0]["REACCT"]);
 			defaults.Rows[0]["REACCT"] = "20-001-3000";
-			Run("UpdateDefaultAccounts", session);
+			SampleFolder.Run("UpdateDefaultAccounts", session);
 			Assert.Equal("20-001-3000", Get("GetGLDefaultAccounts", "GLDefaultAccounts", out session).Rows[0]["REACCT"]);
-			Assert.Equal((short)1, ((DataSet)Run("GetFiscalControls").GetValue("GLData")).Tables[GLServiceConstants.FiscalControlsTableName].Rows[0]["PERCODE"]);
+			Assert.Equal((short)1, ((DataSet)SampleFolder.Run("GetFiscalControls").GetValue("GLData")).Tables[GLServiceConstants.FiscalControlsTableName].Rows[0]["PERCODE"]);
 		}
 
 		[Fact]
@@ -97,12 +90,12 @@ namespace GL.Tests
 		[Fact]
 		public void TheIntercompanyCheckboxFollowsBSICSTSBothWays()
 		{
-			Run("CreateGLM");
+			SampleFolder.Run("CreateGLM");
 			TaskSession session;
 			DataTable accounts = Get("GetGLBaseAccounts", "GLBaseAccounts", out session);
 			accounts.Rows.Add("1000", "Cash", 1, GLServiceConstants.BaseAccountIntercompanyType_Both);
 			accounts.Rows.Add("2000", "Payables", 1, GLServiceConstants.BaseAccountIntercompanyType_NotIntercompany);
-			Run("UpdateGLBaseAccounts", session);
+			SampleFolder.Run("UpdateGLBaseAccounts", session);
 
 			accounts = Get("GetGLBaseAccounts", "GLBaseAccounts", out session);
 			DataRow cash = accounts.Rows[0], payables = accounts.Rows[1];
@@ -131,7 +124,7 @@ namespace GL.Tests
 			accounts.Columns.Add("AACCT");
 			accounts.Rows.Add("10-001-3000");
 			session.SetValue(GLServiceConstants.AccountsTableName, accounts);
-			Run("PrefillGLAccountsFromConfiguration", session);
+			SampleFolder.Run("PrefillGLAccountsFromConfiguration", session);
 			Assert.Equal("10-001-3000", Get("GetGLDefaultAccounts", "GLDefaultAccounts", out session).Rows[0]["REACCT"]);
 		}
 	}
