@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.IO;
-using Microsoft.Data.Sqlite;
 using Sage.AOF;
 using Sage.Business.AOF;
 using Sage.Business.CRE.GeneralLedger;

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.IO;
-using Microsoft.Data.Sqlite;
 using Sage.AOF;
 using Sage.Data.AOF;
 using Sage.CRE.GeneralLedger.Public;
