@@ -119,7 +119,7 @@ namespace Sage.Data.AOF
 			List<string> columns = new List<string>();
 			foreach (DataColumn column in DataCommand.Metadata(command.Group, command.Table).Columns)
 			{
-				if (table.Columns.Contains(column.ColumnName) && !table.Columns[column.ColumnName].ExtendedProperties.ContainsKey("NotRead")) columns.Add(column.ColumnName);
+				if (table.Columns.Contains(column.ColumnName) && !table.Columns[column.ColumnName].ExtendedProperties.ContainsKey(MetaDataTableEventValidatorAgent.NotRead)) columns.Add(column.ColumnName);
 			}
 			List<string> key = new List<string>();
 			foreach (string name in command.Key) key.Add(name + " = @k_" + name);
@@ -142,10 +142,10 @@ namespace Sage.Data.AOF
 					else continue;
 					WorkingSet values = new WorkingSet();
 					DataRowVersion version = row.RowState == DataRowState.Deleted ? DataRowVersion.Original : DataRowVersion.Current;
-					foreach (string column in columns) values.SetValue("@" + column, Value(row[column, version]));
+					foreach (string column in columns) values.SetValue("@" + column, row[column, version]);
 					if (row.RowState != DataRowState.Added)
 					{
-						foreach (string name in command.Key) values.SetValue("@k_" + name, Value(row[name, DataRowVersion.Original]));
+						foreach (string name in command.Key) values.SetValue("@k_" + name, row[name, DataRowVersion.Original]);
 					}
 					SqliteCommand statement = DataCommand.Prepare(connection, sql, values);
 					statement.Transaction = transaction;
@@ -156,7 +156,6 @@ namespace Sage.Data.AOF
 			table.AcceptChanges();
 		}
 
-		private static object Value(object value) { return value == DBNull.Value ? null : value; }
 	}
 
 	/// <summary>
@@ -188,12 +187,12 @@ namespace Sage.Data.AOF
 					foreach (DataColumn key in metadata.PrimaryKey)
 					{
 						where.Add(key.ColumnName + " = @" + key.ColumnName);
-						keys.SetValue("@" + key.ColumnName, DataCommand.ToDb(row[key.ColumnName, DataRowVersion.Original]) as object);
+						keys.SetValue("@" + key.ColumnName, row[key.ColumnName, DataRowVersion.Original]);
 					}
 					DataTable stored = DataCommand.Read(DataCommand.Prepare(connection, "SELECT * FROM " + SourceTableName + " WHERE " + string.Join(" AND ", where), keys), SourceTableName);
 					foreach (DataColumn column in stored.Columns)
 					{
-						if (!table.Columns.Contains(column.ColumnName) || table.Columns[column.ColumnName].ExtendedProperties.ContainsKey("NotRead")) continue;
+						if (!table.Columns.Contains(column.ColumnName) || table.Columns[column.ColumnName].ExtendedProperties.ContainsKey(MetaDataTableEventValidatorAgent.NotRead)) continue;
 						if (stored.Rows.Count == 0 || !Equals(stored.Rows[0][column], Convert(row[column.ColumnName, DataRowVersion.Original], column.DataType)))
 						{
 							throw new RowColumnException(row, column.ColumnName, "The record was changed by someone else since it was read.", DataRowAction.Change);
@@ -215,6 +214,9 @@ namespace Sage.Data.AOF
 	/// </summary>
 	public class MetaDataTableEventValidatorAgent : MetaDataTableValidatorAgent
 	{
+		/// <summary>Marks a column added from the metadata, which the read did not fill.</summary>
+		internal const string NotRead = "NotRead";
+
 		public List<string> AdditionalRequiredFields { get; } = new List<string>();
 
 		protected override void OnActivate()
@@ -225,7 +227,7 @@ namespace Sage.Data.AOF
 			{
 				if (!table.Columns.Contains(column.ColumnName))
 				{
-					table.Columns.Add(column.ColumnName, column.DataType).ExtendedProperties["NotRead"] = true;
+					table.Columns.Add(column.ColumnName, column.DataType).ExtendedProperties[NotRead] = true;
 				}
 				table.Columns[column.ColumnName].MaxLength = column.MaxLength;
 				if (column.DefaultValue != DBNull.Value) table.Columns[column.ColumnName].DefaultValue = column.DefaultValue;

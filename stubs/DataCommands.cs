@@ -83,11 +83,24 @@ namespace Sage.Data.AOF
 			{
 				throw new InvalidOperationException("There is no " + File + " file in " + SystemData.DataFolder + ".");
 			}
-			SqliteConnection connection = new SqliteConnection(path == null ? "Data Source=:memory:" : "Data Source=" + path);
-			connection.Open();
-			if (path == null && !string.IsNullOrEmpty(Schema))
+			if (path == null)
 			{
-				Execute(connection, Get(Group, Schema).Sql, null);
+				return SchemaDatabase(Group);
+			}
+			SqliteConnection connection = new SqliteConnection("Data Source=" + path);
+			connection.Open();
+			return connection;
+		}
+
+		/// <summary>An empty database in memory made from the group's schema.</summary>
+		private static SqliteConnection SchemaDatabase(string group)
+		{
+			SqliteConnection connection = new SqliteConnection("Data Source=:memory:");
+			connection.Open();
+			string schema = Groups[group].GetAttribute("Schema");
+			if (schema.Length > 0)
+			{
+				Execute(connection, Get(group, schema).Sql, null);
 			}
 			return connection;
 		}
@@ -198,11 +211,8 @@ namespace Sage.Data.AOF
 
 		public static DataTable Metadata(string group, string table)
 		{
-			DataCommand schema = Get(group, Groups[group].GetAttribute("Schema"));
-			using (SqliteConnection connection = new SqliteConnection("Data Source=:memory:"))
+			using (SqliteConnection connection = SchemaDatabase(group))
 			{
-				connection.Open();
-				Execute(connection, schema.Sql, null);
 				DataTable result = Read(Prepare(connection, "SELECT * FROM " + table + " WHERE 0", null), table);
 				List<DataColumn> key = new List<DataColumn>();
 				foreach (DataRow info in Read(Prepare(connection, "PRAGMA table_info(" + table + ")", null), "info").Rows)
@@ -213,7 +223,7 @@ namespace Sage.Data.AOF
 				}
 				result.PrimaryKey = key.ToArray();
 				result.ExtendedProperties["Group"] = group;
-				result.ExtendedProperties["Schema"] = schema.Name;
+				result.ExtendedProperties["Schema"] = Groups[group].GetAttribute("Schema");
 				return result;
 			}
 		}

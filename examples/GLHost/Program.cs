@@ -95,18 +95,17 @@ static class Program
 			columns = new string[view.Table.Columns.Count];
 			for (int c = 0; c < columns.Length; c++)
 			{
-				DataColumn column = view.Table.Columns[c];
-				columns[c] = column.ColumnName + (column.ReadOnly ? " (read-only)" : "");
+				columns[c] = view.Table.Columns[c].ColumnName;
 			}
 		}
 		Console.WriteLine(name + ": " + view.Count + " rows");
-		Console.WriteLine(string.Join("\t", columns));
+		Console.WriteLine(string.Join("\t", Array.ConvertAll(columns, c => c + (view.Table.Columns[c].ReadOnly ? " (read-only)" : ""))));
 		foreach (DataRowView row in view)
 		{
 			string[] cells = new string[columns.Length];
 			for (int c = 0; c < columns.Length; c++)
 			{
-				cells[c] = Convert.ToString(row[columns[c].Replace(" (read-only)", "")]);
+				cells[c] = Convert.ToString(row[columns[c]]);
 			}
 			Console.WriteLine(string.Join("\t", cells));
 		}
