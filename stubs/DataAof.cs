@@ -227,7 +227,10 @@ namespace Sage.Data.AOF
 			{
 				if (!table.Columns.Contains(column.ColumnName))
 				{
-					table.Columns.Add(column.ColumnName, column.DataType).ExtendedProperties[NotRead] = true;
+					// Added with its default, so the rows already read take the schema's default.
+					DataColumn added = new DataColumn(column.ColumnName, column.DataType) { DefaultValue = column.DefaultValue };
+					added.ExtendedProperties[NotRead] = true;
+					table.Columns.Add(added);
 				}
 				table.Columns[column.ColumnName].MaxLength = column.MaxLength;
 				if (column.DefaultValue != DBNull.Value) table.Columns[column.ColumnName].DefaultValue = column.DefaultValue;

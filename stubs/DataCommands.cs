@@ -209,6 +209,20 @@ namespace Sage.Data.AOF
 			throw new ArgumentException("No schema holds the table " + table + ".");
 		}
 
+		/// <summary>Counts the rows of a schema table whose column holds the value, in the group's file.</summary>
+		public static int Count(string table, string column, object value)
+		{
+			DataTable metadata = Metadata(table);
+			string group = (string)metadata.ExtendedProperties["Group"];
+			DataCommand command = new DataCommand { Group = group, File = Groups[group].GetAttribute("File"), Schema = (string)metadata.ExtendedProperties["Schema"] };
+			using (SqliteConnection connection = command.Open(false))
+			{
+				WorkingSet ws = new WorkingSet();
+				ws.SetValue("@value", value);
+				return Convert.ToInt32(Prepare(connection, "SELECT COUNT(*) FROM " + table + " WHERE " + column + " = @value", ws).ExecuteScalar());
+			}
+		}
+
 		public static DataTable Metadata(string group, string table)
 		{
 			using (SqliteConnection connection = SchemaDatabase(group))

@@ -70,6 +70,40 @@ namespace GL.Tests
 		}
 
 		[Fact]
+		public void DefaultAccountsWithoutAGLMCanBeChangedAndPrefilledOnceStored()
+		{
+			TaskSession session;
+			DataTable defaults = Get("GetGLDefaultAccounts", "GLDefaultAccounts", out session);
+			defaults.Rows.Add(defaults.NewRow());
+			defaults.Rows[0]["SPSACCT"] = "10-001-1000";
+			defaults.Rows[0]["REACCT"] = "10-001-3000";
+			SampleFolder.Run("UpdateDefaultAccounts", session);
+			defaults = Get("GetGLDefaultAccounts", "GLDefaultAccounts", out session);
+			defaults.Rows[0]["REACCT"] = "10-001-3100";
+			SampleFolder.Run("UpdateDefaultAccounts", session);
+			DataRow stored = Get("GetGLDefaultAccounts", "GLDefaultAccounts", out session).Rows[0];
+			Assert.Equal(new object[] { "10-001-1000", "10-001-3100" }, new[] { stored["SPSACCT"], stored["REACCT"] });
+			Prefill("10-001-3000");
+		}
+
+		[Fact]
+		public void ACompanyIdSavedByAnotherSessionSinceTheReadIsRefused()
+		{
+			SampleFolder.Run("CreateGLM");
+			TaskSession first, second;
+			DataTable companies = Get("GetGLCompanies", "GLCompanies", out first);
+			Get("GetGLCompanies", "GLCompanies", out second).Rows.Add("40", "Other");
+			SampleFolder.Run("UpdateGLCompanies", second);
+			DataRow row = companies.NewRow();
+			Assert.Equal("The id '40' is already in use.", Assert.Throws<RowColumnException>(() => row["PAPRFX"] = "40").Message);
+			row["PAPRFX"] = "41";
+			row["PADESC"] = "Mine";
+			companies.Rows.Add(row);
+			SampleFolder.Run("UpdateGLCompanies", first);
+			Assert.Equal(2, Get("GetGLCompanies", "GLCompanies", out first).Rows.Count);
+		}
+
+		[Fact]
 		public void ADivisionPrefixFillsItsSectionsAndBadEntriesAreRefused()
 		{
 			TaskSession session;
@@ -113,19 +147,24 @@ namespace GL.Tests
 		[Fact]
 		public void PrefillFillsAndSavesTheRetainedEarningsAccount()
 		{
+			Prefill("10-001-3000");
+		}
+
+		private static void Prefill(string account)
+		{
 			TaskSession session = new TaskSession();
 			DataTable named = new DataTable();
 			named.Columns.Add("Name");
 			named.Columns.Add("Account");
-			named.Rows.Add("GLRetainedEarnings", "10-001-3000");
+			named.Rows.Add("GLRetainedEarnings", account);
 			named.Rows.Add("GLRetainedEarnings", "99-999-9999");
 			session.SetValue("DefaultAccounts", new DataView(named));
 			DataTable accounts = new DataTable(GLServiceConstants.AccountsTableName);
 			accounts.Columns.Add("AACCT");
-			accounts.Rows.Add("10-001-3000");
+			accounts.Rows.Add(account);
 			session.SetValue(GLServiceConstants.AccountsTableName, accounts);
 			SampleFolder.Run("PrefillGLAccountsFromConfiguration", session);
-			Assert.Equal("10-001-3000", Get("GetGLDefaultAccounts", "GLDefaultAccounts", out session).Rows[0]["REACCT"]);
+			Assert.Equal(account, Get("GetGLDefaultAccounts", "GLDefaultAccounts", out session).Rows[0]["REACCT"]);
 		}
 	}
 }
