@@ -198,12 +198,18 @@ namespace Sage.Data.AOF
 		/// <summary>An empty table of the columns, keys and defaults of a table of a group's schema.</summary>
 		public static DataTable Metadata(string table)
 		{
+			return Metadata(GroupOf(table).GetAttribute("Name"), table);
+		}
+
+		/// <summary>The command group whose schema creates the table.</summary>
+		private static XmlElement GroupOf(string table)
+		{
 			foreach (XmlElement group in Groups.Values)
 			{
 				string schema = group.GetAttribute("Schema");
 				if (schema.Length > 0 && Regex.IsMatch(Get(group.GetAttribute("Name"), schema).Sql, @"CREATE TABLE " + table + @"\b"))
 				{
-					return Metadata(group.GetAttribute("Name"), table);
+					return group;
 				}
 			}
 			throw new ArgumentException("No schema holds the table " + table + ".");
@@ -212,9 +218,8 @@ namespace Sage.Data.AOF
 		/// <summary>Counts the rows of a schema table whose column holds the value, in the group's file.</summary>
 		public static int Count(string table, string column, object value)
 		{
-			DataTable metadata = Metadata(table);
-			string group = (string)metadata.ExtendedProperties["Group"];
-			DataCommand command = new DataCommand { Group = group, File = Groups[group].GetAttribute("File"), Schema = (string)metadata.ExtendedProperties["Schema"] };
+			XmlElement group = GroupOf(table);
+			DataCommand command = new DataCommand { Group = group.GetAttribute("Name"), File = group.GetAttribute("File"), Schema = group.GetAttribute("Schema") };
 			using (SqliteConnection connection = command.Open(false))
 			{
 				WorkingSet ws = new WorkingSet();
