@@ -188,10 +188,6 @@ namespace Sage.Business.Shared
 					ServiceRegistry.Run(Service, Command, count);
 					if (Convert.ToInt32(count.GetValue(ReturnParamName)) > 0) Refuse(e, proposed);
 				}
-				else if (!InMemoryTableValidationOnly && DataCommand.Count(SourceTableName, e.Column.ColumnName, proposed) > 0)
-				{
-					Refuse(e, proposed);
-				}
 			};
 		}
 

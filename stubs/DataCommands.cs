@@ -198,34 +198,15 @@ namespace Sage.Data.AOF
 		/// <summary>An empty table of the columns, keys and defaults of a table of a group's schema.</summary>
 		public static DataTable Metadata(string table)
 		{
-			return Metadata(GroupOf(table).GetAttribute("Name"), table);
-		}
-
-		/// <summary>The command group whose schema creates the table.</summary>
-		private static XmlElement GroupOf(string table)
-		{
 			foreach (XmlElement group in Groups.Values)
 			{
 				string schema = group.GetAttribute("Schema");
 				if (schema.Length > 0 && Regex.IsMatch(Get(group.GetAttribute("Name"), schema).Sql, @"CREATE TABLE " + table + @"\b"))
 				{
-					return group;
+					return Metadata(group.GetAttribute("Name"), table);
 				}
 			}
 			throw new ArgumentException("No schema holds the table " + table + ".");
-		}
-
-		/// <summary>Counts the rows of a schema table whose column holds the value, in the group's file.</summary>
-		public static int Count(string table, string column, object value)
-		{
-			XmlElement group = GroupOf(table);
-			DataCommand command = new DataCommand { Group = group.GetAttribute("Name"), File = group.GetAttribute("File"), Schema = group.GetAttribute("Schema") };
-			using (SqliteConnection connection = command.Open(false))
-			{
-				WorkingSet ws = new WorkingSet();
-				ws.SetValue("@value", value);
-				return Convert.ToInt32(Prepare(connection, "SELECT COUNT(*) FROM " + table + " WHERE " + column + " = @value", ws).ExecuteScalar());
-			}
 		}
 
 		public static DataTable Metadata(string group, string table)

@@ -63,6 +63,11 @@ namespace GL.Tests
 			ListProvider list = List(2);
 			list.SetFilter("BalanceSheetAccountFilter", "10-000");
 			Assert.Equal(new[] { "10-000", "10-001" }, Shown(list));
+			list.SetFilter("ShowBalanceSheetPrefixesOnly", true);
+			Assert.Equal(new[] { "10-000", "20-000", "20-001" }, Shown(list));
+			list = List(2, "BalanceSheet");
+			list.SetFilter("ShowBalanceSheetPrefixesOnly", false);
+			Assert.Equal(4, Shown(list).Length);
 		}
 
 		[Fact]

@@ -96,6 +96,8 @@ namespace GL.Tests
 			DataRow row = entries.Rows.Add("10-001-1000", new DateTime(2026, 7, 31));
 			Assert.Throws<RowColumnException>(() => row["Date"] = new DateTime(2026, 8, 31));
 			Assert.Contains("refused", Assert.Single(_sent));
+			Assert.Throws<RowColumnException>(() => row["Date"] = DBNull.Value);
+			Assert.Equal(2, _sent.Count);
 		}
 
 		[Fact]

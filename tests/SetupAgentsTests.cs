@@ -106,6 +106,8 @@ namespace GL.Tests
 			DataTable companies = Table(session, "GLCompanies");
 			DataRow existing = companies.NewRow();
 			existing["PAPRFX"] = "10";
+			existing["PAFISC"] = (short)GLServiceConstants.DivisionLevel;
+			existing["PAPDATE"] = existing["PAFDATE"] = new DateTime(2025, 12, 31);
 			companies.Rows.Add(existing);
 			PrefixColumnInitializerAgent agent = new PrefixColumnInitializerAgent();
 			agent.DataSetName = "GLData";
@@ -131,6 +133,13 @@ namespace GL.Tests
 			Assert.Equal(new DateTime(2026, 9, 30), existing["PAPDATE"]);
 			periods.Rows[0][GLServiceConstants.EntryMonth] = 2;
 			Assert.Equal(new DateTime(2027, 2, 28), existing["PAPDATE"]);
+
+			agent = new PrefixColumnInitializerAgent();
+			agent.AccountingPeriodTableName = GLServiceConstants.AccountingPeriodTableName;
+			agent.DataSetName = "GLData";
+			agent.DataTableName = "GLCompanies";
+			agent.Activate(session);
+			Assert.Equal(new DateTime(2027, 3, 31), existing["PAFDATE"]);
 		}
 
 		[Fact]

@@ -486,6 +486,10 @@ namespace Sage.Business.CRE.GeneralLedger
 					UniqueIDValidationAgent vCompaniesValidationAgent = new UniqueIDValidationAgent();
 					vCompaniesValidationAgent.DataSetName = "GLData";
 					vCompaniesValidationAgent.DataTableName = "GLCompanies";
+					vCompaniesValidationAgent.Service = "GL_Entity_Commands";
+					vCompaniesValidationAgent.Command = "GLCompaniesCountForCompanyId";
+					vCompaniesValidationAgent.ParameterMap.Add( "PAPRFX", "@companyId" );
+					vCompaniesValidationAgent.ReturnParamName = "CompaniesCount";
 					vCompaniesValidationAgent.SourceTableName = "GLM_MASTER_ACCOUNT_PREFIX_A";
 					vGetGLCompaniesAgent.AddAgent( vCompaniesValidationAgent );
 

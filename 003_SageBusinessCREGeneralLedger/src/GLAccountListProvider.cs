@@ -221,14 +221,17 @@ namespace Sage.Business.CRE.GeneralLedger
             PrepareForFilter();
             if (this.ShowBalanceSheetPrefixesOnly)
             {
-                // Appends to whatever filter the view already has rather than replacing it.
-                sdView.UnderlyingDataView.RowFilter += "IsBSPrefix = 'Y'";
+                sdView.UnderlyingDataView.RowFilter = "IsBSPrefix = 'Y'";
             }
             else if (!String.IsNullOrEmpty(this.BalanceSheetPrefixFilter))
             {
                 // Single quotes are doubled so that a prefix containing a quote stays inside the
                 // filter string literal.
                 sdView.UnderlyingDataView.RowFilter = "BSPrefix = '" + this.BalanceSheetPrefixFilter.Replace("'", "''") + "'";
+            }
+            else
+            {
+                sdView.UnderlyingDataView.RowFilter = String.Empty;
             }
         }
 

@@ -95,8 +95,11 @@ namespace Sage.Business.CRE.GeneralLedger
 			else if( e.Column.ColumnName == DateColumn )
 			{
 				account = e.Row[AccountColumn].ToString();
-				// A DBNull proposed date would make this cast throw.
-				accountingDate = (DateTime)e.ProposedValue;
+				// A cleared date leaves today's date in place, as an empty row date does above.
+				if( e.ProposedValue != DBNull.Value )
+				{
+					accountingDate = (DateTime)e.ProposedValue;
+				}
 			}
 			// An empty account skips all validation, including the date check.
 			if( account.Length > 0 )

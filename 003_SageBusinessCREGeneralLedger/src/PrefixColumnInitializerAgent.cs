@@ -43,6 +43,8 @@ namespace Sage.Business.CRE.GeneralLedger
             // Must be set before the refresh, or RefreshInitialColumns would return early.
             _bActivated = true;
             RefreshInitialColumns();
+            // A period table named before activation is read now.
+            RetrieveAccountingDates();
         }
 
         #region Public Properties
@@ -277,8 +279,8 @@ namespace Sage.Business.CRE.GeneralLedger
             foreach (DataRow row in dt.Rows)
             {
                 // Ignore the blank rows as these indicate the end of the dt
-                // row may be null if the user deleted it
-                if (null != row)
+                // row may be null, or deleted by the user
+                if (null != row && DataRowState.Deleted != row.RowState)
                 {
                     // Rows with no prefix get none of the level or date defaults pushed onto them.
                     if (row["PAPRFX"].ToString().Length > 0)
@@ -294,7 +296,7 @@ namespace Sage.Business.CRE.GeneralLedger
                                     // Existing rows get only the level and date defaults; the
                                     // description and address defaults reach new rows only.
                                     if ((null != dt.Columns[sProperty].DefaultValue) &&
-                                        (Type.GetType("System.DbNull") != row[sProperty].GetType()))
+                                        (Type.GetType("System.DBNull") != row[sProperty].GetType()))
                                     {
                                         row[sProperty] = dt.Columns[sProperty].DefaultValue;
                                     }
@@ -360,8 +362,8 @@ namespace Sage.Business.CRE.GeneralLedger
             foreach (DataRow row in dt.Rows)
             {
                 // Ignore the blank rows as these indicate the end of the dt
-                // row may be null if the user deleted it
-                if ((null != row) && (row["PBPRFX"].ToString().Length > 0))
+                // row may be null, or deleted by the user
+                if ((null != row) && (DataRowState.Deleted != row.RowState) && (row["PBPRFX"].ToString().Length > 0))
                 {
                     foreach (DataColumn col in dt.Columns)
                     {
@@ -371,7 +373,7 @@ namespace Sage.Business.CRE.GeneralLedger
                             if ("PBBLLVL" == sProperty || "PBPDATE" == sProperty || "PBFDATE" == sProperty)
                             {
                                 if ((null != dt.Columns[sProperty].DefaultValue) &&
-                                    (Type.GetType("System.DbNull") != row[sProperty].GetType()))
+                                    (Type.GetType("System.DBNull") != row[sProperty].GetType()))
                                 {
                                     row[sProperty] = dt.Columns[sProperty].DefaultValue;
                                 }
