@@ -1,7 +1,5 @@
 namespace Sage.Business.CRE.GeneralLedger
 {
-    using Sage.Business.CRE.GeneralLedger;
-
     /// <summary>
     /// Fiscal Entity Levels options.
     /// </summary>
