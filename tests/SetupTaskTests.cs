@@ -59,7 +59,7 @@ namespace GL.Tests
 			Assert.Contains(handle, XioFileLibrary.OpenHandles);
 			Type module = Type.GetType("Module1, GLSetupTask", true);
 			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(module.TypeHandle);
-			Type uninitializer = Type.GetType("b.ModuleUninitializer, GLSetupTask", true);
+			Type uninitializer = Type.GetType("CrtImplementationDetails.ModuleUninitializer, GLSetupTask", true);
 			object instance = uninitializer.GetField("_ModuleUninitializer", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
 			uninitializer.GetMethod("SingletonDomainUnload", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(instance, new object[] { null, EventArgs.Empty });
 			Assert.Empty(XioFileLibrary.OpenHandles);

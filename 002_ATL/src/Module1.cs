@@ -1,6 +1,6 @@
 using System;
 using ATL;
-using b;
+using CrtImplementationDetails;
 using Xio;
 
 /// <summary>
@@ -14,12 +14,12 @@ internal static unsafe class Module1
         ModuleUninitializer._ModuleUninitializer.AddHandler(new EventHandler(CloseOpenFiles));
     }
 
-    internal static void od(NativeHandle* target, NativeHandle* source)
+    internal static void CopyHandle(NativeHandle* target, NativeHandle* source)
     {
         *target = *source;
     }
 
-    internal static void oc(NativeHandle* handle)
+    internal static void ReleaseHandle(NativeHandle* handle)
     {
         *(int*)handle = 0;
     }

@@ -12,12 +12,12 @@ namespace ATL
     {
         public static unsafe void CopyFrom(NativeHandle* target, NativeHandle* source)
         {
-            Module1.od(target, source);
+            Module1.CopyHandle(target, source);
         }
 
         public static unsafe void Release(NativeHandle* handle)
         {
-            Module1.oc(handle);
+            Module1.ReleaseHandle(handle);
         }
     }
 }
