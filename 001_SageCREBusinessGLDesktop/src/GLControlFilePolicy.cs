@@ -40,8 +40,7 @@ namespace Sage.CRE.Business.GL.Desktop
 			// cached-result logic and create COM objects per call.
 			lock(typeof(GLControlFilePolicy))
 			{
-				bool	bResult = base.PolicyValue();
-				return bResult;
+				return base.PolicyValue();
 			}
 		}
 		#endregion

@@ -37,22 +37,10 @@ internal partial class GLSetupTaskManager : IEndTaskNotifier
     /// </summary>
     private int launchAccountSetup(IEndTaskNotifier ietn)
     {
-        byte auditON;
-
-        // Turns the short flag into 0 or 1, so any nonzero audit_active (for example 5) opens the
-        // screen with auditing on.
-        if( audit_active == 0 )
-        {
-            auditON = 0;
-        }
-        else
-        {
-            auditON = 1;
-        }
-
+        // Any nonzero audit_active (for example 5) opens the screen with auditing on.
         // The GL master file number must already be set by OpenFiles. After OpenFiles resets it,
         // it stays 0 until OpenGLFiles assigns it.
-        GLSetupLauncher setupLauncher = new GLSetupLauncher(masterGLMFileNum, auditON != 0, ietn);
+        GLSetupLauncher setupLauncher = new GLSetupLauncher(masterGLMFileNum, audit_active != 0, ietn);
         setupLauncher.LaunchAccountSetup();
 
         return 1;
@@ -68,17 +56,7 @@ internal partial class GLSetupTaskManager : IEndTaskNotifier
     /// </summary>
     private int launchPrefixSetup(IEndTaskNotifier ietn, int glPrefixType)
     {
-        byte auditON;
-        if (audit_active == 0)
-        {
-            auditON = 0;
-        }
-        else
-        {
-            auditON = 1;
-        }
-
-        GLSetupLauncher setupLauncher = new GLSetupLauncher(masterGLMFileNum, auditON != 0, ietn);
+        GLSetupLauncher setupLauncher = new GLSetupLauncher(masterGLMFileNum, audit_active != 0, ietn);
         // glPrefixType is passed through unchecked. This method accepts any int value.
         setupLauncher.LaunchPrefixSetup(glPrefixType, usingPrefixRLS);
 
@@ -90,18 +68,7 @@ internal partial class GLSetupTaskManager : IEndTaskNotifier
     /// </summary>
     private int launchBaseAccountsSetup(IEndTaskNotifier ietn)
     {
-        byte auditON;
-
-        if (audit_active == 0)
-        {
-            auditON = 0;
-        }
-        else
-        {
-            auditON = 1;
-        }
-
-        GLSetupLauncher setupLauncher = new GLSetupLauncher(masterGLMFileNum, auditON != 0, ietn);
+        GLSetupLauncher setupLauncher = new GLSetupLauncher(masterGLMFileNum, audit_active != 0, ietn);
         setupLauncher.LaunchBaseAccountSetup();
 
         return 1;
@@ -124,18 +91,7 @@ internal partial class GLSetupTaskManager : IEndTaskNotifier
         systemPRSFileNum = 0;
         masterPJMFileNum = 0;
 
-        bool bResult;
-
-        if (OpenGLFiles())
-        {
-            bResult = true;
-        }
-        else
-        {
-            bResult = false;
-        }
-
-        return bResult;
+        return OpenGLFiles();
     }
 
     /// <summary>
@@ -145,66 +101,54 @@ internal partial class GLSetupTaskManager : IEndTaskNotifier
     /// </summary>
     private void CloseFiles()
     {
-        int i;
-
-        i = masterJCMFileNum;
-        if (i != 0)
+        if (masterJCMFileNum != 0)
         {
-            Module1.xio_cls_file((short)i);
+            Module1.xio_cls_file((short)masterJCMFileNum);
         }
 
-        i = standardEQSFileNum;
-        if (i != 0)
+        if (standardEQSFileNum != 0)
         {
-            Module1.xio_cls_file((short)i);
+            Module1.xio_cls_file((short)standardEQSFileNum);
         }
 
-        i = masterTXMFileNum;
-        if (i != 0)
+        if (masterTXMFileNum != 0)
         {
-            Module1.xio_cls_file((short)i);
+            Module1.xio_cls_file((short)masterTXMFileNum);
         }
 
-        i = masterARMFileNum;
-        if (i != 0)
+        if (masterARMFileNum != 0)
         {
-            Module1.xio_cls_file((short)i);
+            Module1.xio_cls_file((short)masterARMFileNum);
         }
 
-        i = masterGLMFileNum;
-        if (i != 0)
+        if (masterGLMFileNum != 0)
         {
-            Module1.xio_cls_file((short)i);
+            Module1.xio_cls_file((short)masterGLMFileNum);
         }
 
-        i = masterCMMFileNum;
-        if (i != 0)
+        if (masterCMMFileNum != 0)
         {
-            Module1.xio_cls_file((short)i);
+            Module1.xio_cls_file((short)masterCMMFileNum);
         }
 
-        i = masterAPMFileNum;
-        if (i != 0)
+        if (masterAPMFileNum != 0)
         {
-            Module1.xio_cls_file((short)i);
+            Module1.xio_cls_file((short)masterAPMFileNum);
         }
 
-        i = taxPRXFileNum;
-        if (i != 0)
+        if (taxPRXFileNum != 0)
         {
-            Module1.xio_cls_file((short)i);
+            Module1.xio_cls_file((short)taxPRXFileNum);
         }
 
-        i = systemPRSFileNum;
-        if (i != 0)
+        if (systemPRSFileNum != 0)
         {
-            Module1.xio_cls_file((short)i);
+            Module1.xio_cls_file((short)systemPRSFileNum);
         }
 
-        i = masterPJMFileNum;
-        if (i != 0)
+        if (masterPJMFileNum != 0)
         {
-            Module1.xio_cls_file((short)i);
+            Module1.xio_cls_file((short)masterPJMFileNum);
         }
     }
 }
