@@ -1344,7 +1344,7 @@ namespace Sage.Business.CRE.GeneralLedger
 				// The field code value is set into the working set when this agent activates, so
 				// it has to be in place before GetFieldCodeSections runs. Don't move it to a
 				// shared parameter that other agents in this composite could overwrite.
-				vGetSectionsFormatAgent.SetWorkingSetValueOnActivate("@fieldCode", 9);
+				vGetSectionsFormatAgent.SetWorkingSetValueOnActivate("@fieldCode", GLServiceConstants.AccountCustomFieldCode);
 
 				vCompAgent.AddAgent( vGetSectionsFormatAgent );
 

@@ -278,15 +278,15 @@ namespace Sage.Business.CRE.GeneralLedger
 
 		private string _PrefixBZeros()
 		{
-			// Lengths of the B and C sections come from the formatter's custom length table, index
-			// 9, sections 2 and 3.
-			int bLen = _fs.GetCustomLength(9, 2);
+			// Lengths of the B and C sections come from the formatter's custom length table, for
+			// the account field code, sections 2 and 3.
+			int bLen = _fs.GetCustomLength(AccountConstants.FieldCode, 2);
 			return(_GetZeros(bLen));
 		}
 
 		private string _PrefixCZeros()
 		{
-			int cLen = _fs.GetCustomLength(9, 3);
+			int cLen = _fs.GetCustomLength(AccountConstants.FieldCode, 3);
 			return(_GetZeros(cLen));
 		}
 
